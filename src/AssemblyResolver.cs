@@ -30,7 +30,7 @@ public sealed class AssemblyResolver
                       : args.Name.Replace(".dl" + "l", string.Empty);
             dllName = dllName.Replace('.', '_');
             //资源程序集直接忽略
-            if (!dllName.EndsWith(".res" + "ource"))
+            if (!dllName.EndsWith("_res" + "ources"))
             {
                 byte[] rawAssembly = (byte[])StringResources.GetResourceManager().GetObject(dllName);
                 if (rawAssembly != null)

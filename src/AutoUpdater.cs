@@ -78,14 +78,14 @@ public sealed class AutoUpdater
 
             AppRunTempDir = Path.GetFullPath(AppRunDir + @"\AppData\Json\AppUpdate.Json");
             VersionCore = new IniFile(Path.GetFullPath(AppRunDir + @"\AppData\Json\AppVersion.json"), null, 1024 * 10);
-            DownloadTempDir = Path.GetFullPath(VersionCore.ReadInfo("AppUpdate", "DownloadTempDir", string.Empty));
-            AppCurVserion = VersionCore.ReadInfo("AppUpdate", "CurVserion", string.Empty);
-            string AppStartFile = VersionCore.ReadInfo("AppUpdate", "AppStartFile", string.Empty);
+            DownloadTempDir = Path.GetFullPath(VersionCore.ReadValue("AppUpdate", "DownloadTempDir", string.Empty));
+            AppCurVserion = VersionCore.ReadValue("AppUpdate", "CurVserion", string.Empty);
+            string AppStartFile = VersionCore.ReadValue("AppUpdate", "AppStartFile", string.Empty);
             StartAppPath = Path.GetFullPath(AppRunDir + @"\" + AppStartFile);
         }
         catch (Exception ex)
         {
-            ErrorReporter.WriteLine(ex.Message);
+            ErrorReporter.WriteLog(ex.Message);
         }
     }
 
@@ -373,7 +373,7 @@ public sealed class AutoUpdater
     /// <param name="waitToApplocation"></param>
     private async void UpdateResumeAppStar(int waitToApplocation)
     {
-        VersionCore.SaveInfo("AppUpdate", "CurVserion", UpdateJsonData.Version);
+        VersionCore.WriteValue("AppUpdate", "CurVserion", UpdateJsonData.Version);
         if (File.Exists(StartAppPath))
         {
             System.Diagnostics.Process.Start(StartAppPath);

@@ -18,6 +18,11 @@ public sealed partial class LauncherForm : Form
 		public UiMessage()
 		{
 		}
+
+		internal void AddToList()
+		{
+			owner.messageList.Items.Add(message);
+		}
 	}
 
 	private bool autoUpdate;
@@ -64,7 +69,7 @@ public sealed partial class LauncherForm : Form
 			Thread.Sleep(2000);
 			updater = new AutoUpdater();
 			updater.AddStatusHandler(AddMessage);
-			updater.AddStatusHandler(ErrorReporter.Log);
+			updater.AddStatusHandler(ErrorReporter.WriteLog);
 			// The update runs on a pool thread, so every status callback arrives off the UI
 			// thread.
 			Task.Run(RunUpdate);

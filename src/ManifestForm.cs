@@ -18,6 +18,16 @@ public sealed partial class ManifestForm : Form
 		public ManifestState()
 		{
 		}
+
+		internal bool IsIncluded(string path)
+		{
+			return !excludedFiles.Contains(path);
+		}
+
+		internal string ToRelativePath(string path)
+		{
+			return Path.GetFullPath(path).Substring(directory.Length).TrimStart(Path.DirectorySeparatorChar);
+		}
 	}
 
 	private readonly string manifestPath = StringDecoder.Decode(1986875009);
@@ -59,7 +69,7 @@ public sealed partial class ManifestForm : Form
 			.ToArray();
 		UpdateManifest manifest = new UpdateManifest();
 		manifest.Version = version;
-		manifest.UpdaterMD5 = AutoUpdater.ComputeMD5(StringDecoder.Decode(1986875125));
+		manifest.UpdaterMD5 = AutoUpdater.getMD5(StringDecoder.Decode(1986875125));
 		manifest.FileList = new List<FileEntry>();
 		foreach (string path in manifestFiles)
 		{
@@ -72,7 +82,7 @@ public sealed partial class ManifestForm : Form
 				entry.SourcePath = path;
 				// Source and target are the same relative path, so each file updates in place.
 				entry.TargetPath = path;
-				entry.MD5 = AutoUpdater.ComputeMD5(path);
+				entry.MD5 = AutoUpdater.getMD5(path);
 				manifest.FileList.Add(entry);
 			}
 		}

@@ -14,6 +14,11 @@ public sealed partial class ProcessHelper
 		public ProcessInfo()
 		{
 		}
+
+		internal bool IsOtherInstance(Process process)
+		{
+			return process.ProcessName == ProcessName && process.Id != ProcessId;
+		}
 	}
 
 	private sealed partial class ProcessNameFilter
@@ -22,6 +27,11 @@ public sealed partial class ProcessHelper
 
 		public ProcessNameFilter()
 		{
+		}
+
+		internal bool HasTargetName(Process process)
+		{
+			return process.ProcessName == TargetName;
 		}
 	}
 
@@ -32,6 +42,11 @@ public sealed partial class ProcessHelper
 		public ProcessIdFilter()
 		{
 		}
+
+		internal bool HasTargetId(Process process)
+		{
+			return process.Id == TargetId;
+		}
 	}
 
 	private sealed partial class CurrentProcessFilter
@@ -40,6 +55,11 @@ public sealed partial class ProcessHelper
 
 		public CurrentProcessFilter()
 		{
+		}
+
+		internal bool IsCurrent(Process process)
+		{
+			return process.Id == CurrentProcessId;
 		}
 	}
 
@@ -55,8 +75,7 @@ public sealed partial class ProcessHelper
 		ProcessInfo info = new ProcessInfo();
 		info.ProcessId = process.Id;
 		info.ProcessName = process.ProcessName;
-		// Candidates are other processes sharing this process's name; the filter's body is not
-		// shown, so which ones it keeps is not stated here.
+		// Candidates are other processes sharing this process's name.
 		Process[] candidates = Process.GetProcesses().Where(info.IsOtherInstance).ToArray();
 		foreach (Process candidate in candidates)
 		{

@@ -46,6 +46,7 @@ static partial class StringDecoder
 	}
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	internal static string GetString(int id) { string result; if (cache.TryGetValue(id, out result)) return result; return GetString(id, true); }
+	internal static string Decode(int id) { return GetString(id); }
 	/// <summary>
 	/// Reads one entry at a position derived from stringId and hashKey. It removes the salt stream
 	/// and, in some cases, the key layer, decompresses when flagged, and builds the string. An
@@ -81,6 +82,7 @@ static partial class StringDecoder
 					// halves differs between pairs and must stay as written.
 					nameBuilder = new StringBuilder(); charPair = -867066911 - seedA + seedB; nameBuilder.Append((char)charPair).Append((char)(charPair >> 16)); charPair = -730618832 ^ seedA ^ seedB; nameBuilder.Append((char)charPair).Append((char)(charPair >> 16)); charPair = 345593288 - seedA - seedB; nameBuilder.Append((char)charPair).Append((char)(charPair >> 16)); charPair = -730618825 ^ seedA ^ seedB; nameBuilder.Append((char)(charPair >> 16)).Append((char)charPair); charPair = -867001384 - seedA + seedB; nameBuilder.Append((char)(charPair >> 16)).Append((char)charPair); charPair = seedA + 867083306 ^ seedB; nameBuilder.Append((char)charPair).Append((char)(charPair >> 16));
 					resourceStream = sourceAssembly.GetManifestResourceStream(nameBuilder.ToString()); frameIndex = 2; stackTrace = new StackTrace(frameIndex, false); state ^= (-193876239 ^ seedA) - seedB | frameIndex; frameIndex -= 2; frame = stackTrace.GetFrame(frameIndex); callerFrame = frameIndex;
+					if (resourceStream == null) return stringId.ToString();
 					if (frame == null) { stackTrace = new StackTrace(); callerFrame = 1; frame = stackTrace.GetFrame(callerFrame); }
 					callerMethod = frame != null ? frame.GetMethod() : null; state ^= frameIndex + (-192006841 - seedA ^ seedB);
 					callerType = callerMethod != null ? callerMethod.DeclaringType : null;
