@@ -212,6 +212,7 @@ public sealed class AutoUpdater
         {
             runlog?.Invoke("反序列化出错" + ex.Message);
             UpdateJsonData = null;
+            return false;
         }
 
         return NeedUpdate;
@@ -466,7 +467,7 @@ public sealed class AutoUpdater
     {
         string root = Path.GetFullPath(baseDir);
         string full = Path.GetFullPath(root + @"\" + relativePath);
-        string prefix = root.EndsWith(@"\") ? root : root + @"\";
+        string prefix = root.EndsWith(Path.DirectorySeparatorChar.ToString()) ? root : root + Path.DirectorySeparatorChar;
         if (!full.StartsWith(prefix, StringComparison.OrdinalIgnoreCase))
             throw new IOException("文件路径超出目录范围:" + relativePath);
         return full;

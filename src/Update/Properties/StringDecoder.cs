@@ -390,8 +390,11 @@ public sealed class IniFile
 	}
 	public bool WriteValue(string section, string key, string value)
 	{ return WritePrivateProfileString(this.ToBytes(section), this.ToBytes(key), this.ToBytes(value), path) != 0; }
+	/// <summary>
+	/// The profile functions read each string up to a zero byte, so one is appended.
+	/// </summary>
 	byte[] ToBytes(string text)
-	{ return encoding.GetBytes(text); }
+	{ return encoding.GetBytes(text + "\0"); }
 }
 /// <summary>
 /// 窗体相关扩展
