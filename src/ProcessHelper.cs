@@ -17,7 +17,7 @@ public sealed partial class ProcessHelper
 
 		internal bool IsOtherInstance(Process process)
 		{
-			return process.ProcessName == ProcessName && process.Id != ProcessId;
+			return NameOf(process) == ProcessName && process.Id != ProcessId;
 		}
 	}
 
@@ -31,7 +31,7 @@ public sealed partial class ProcessHelper
 
 		internal bool HasTargetName(Process process)
 		{
-			return process.ProcessName == TargetName;
+			return NameOf(process) == TargetName;
 		}
 	}
 
@@ -65,6 +65,22 @@ public sealed partial class ProcessHelper
 
 	public ProcessHelper()
 	{
+	}
+
+	/// <summary>
+	/// Under Mono a process's name is read only when asked for, so one that has exited since the list was
+	/// taken has none; it matches no name, as in the list Windows takes with the names in it.
+	/// </summary>
+	private static string NameOf(Process process)
+	{
+		try
+		{
+			return process.ProcessName;
+		}
+		catch (InvalidOperationException)
+		{
+			return null;
+		}
 	}
 
 	public static bool IsAlreadyRunning()
