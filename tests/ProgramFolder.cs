@@ -75,7 +75,7 @@ sealed class ProgramFolder : IDisposable
 	/// </summary>
 	public string Window(string name)
 	{
-		return WaitFor(() => Run("xdotool", "search --name ^" + name + "$").Split('\n')[0] is string id && id.Length > 0 ? id : null);
+		return WaitFor(() => Run("xdotool", "search --onlyvisible --name ^" + name + "$").Split('\n')[0] is string id && id.Length > 0 ? id : null);
 	}
 
 	public void Click(string window, int clicks = 1)
