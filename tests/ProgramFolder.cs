@@ -56,14 +56,14 @@ sealed class ProgramFolder : IDisposable
 	}
 
 	/// <summary>
-	/// Polls until probe gives a value, the program has ended, or 30 seconds have passed.
+	/// Polls until probe gives a value or 30 seconds have passed.
 	/// </summary>
 	public T WaitFor<T>(Func<T> probe) where T : class
 	{
 		for (int tries = 0; tries < 150; tries++)
 		{
 			T value = probe();
-			if (value != null || (Program != null && Program.HasExited))
+			if (value != null)
 				return value;
 			Thread.Sleep(200);
 		}
