@@ -74,7 +74,7 @@ public sealed class AutoUpdater
         {
             AppRunDir = Path.GetDirectoryName(Application.ExecutablePath);
             AppRootDir = Path.GetFullPath(AppRunDir + @"\AppBackUpFile");
-            AppBackUpDir = Path.GetFullPath(string.Format(@"{0}\AppRunTempFile\{1}", AppRunDir, DateTime.Today));
+            AppBackUpDir = Path.GetFullPath(string.Format(@"{0}\AppRunTempFile\{1:yyyyMMdd}", AppRunDir, DateTime.Today));
 
             AppRunTempDir = Path.GetFullPath(AppRunDir + @"\AppData\Json\AppUpdate.Json");
             VersionCore = new IniFile(Path.GetFullPath(AppRunDir + @"\AppData\Json\AppVersion.json"), null, 1024 * 10);
@@ -161,6 +161,7 @@ public sealed class AutoUpdater
 
             runlog?.Invoke("程序更新完毕");
             FileSystemHelper.TryDeleteDirectory(AppRunTempDir);
+            VersionCore.WriteValue("AppUpdate", "CurVserion", UpdateJsonData.Version);
             UpdateResumeAppStar(1000);
             Application.Exit();
         }
@@ -369,12 +370,11 @@ public sealed class AutoUpdater
     }
 
     /// <summary>
-    /// 保存版本号 启动程序后退出
+    /// 启动程序后退出
     /// </summary>
     /// <param name="waitToApplocation"></param>
     private async void UpdateResumeAppStar(int waitToApplocation)
     {
-        VersionCore.WriteValue("AppUpdate", "CurVserion", UpdateJsonData.Version);
         if (File.Exists(StartAppPath))
         {
             System.Diagnostics.Process.Start(StartAppPath);
@@ -399,11 +399,10 @@ public sealed class AutoUpdater
         int[] b = mHexVer(beVer);
         if (a.Length == 4 && b.Length == 4)
         {
-            isUp = true;
             for (int i = 0; i < 4; i++)
-                if (a[i] > b[i])
+                if (a[i] != b[i])
                 {
-                    isUp = true;
+                    isUp = a[i] > b[i];
                     break;
                 }
         }

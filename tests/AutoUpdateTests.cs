@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -35,6 +34,11 @@ public class AutoUpdateTests
 		return folder;
 	}
 
+	static string SavedVersion(ProgramFolder folder)
+	{
+		return new IniFile(folder.PathOf(@"AppData\Json\AppVersion.json")).ReadValue("AppUpdate", "CurVserion", "");
+	}
+
 	static FileEntry Entry(string target, string md5 = null)
 	{
 		return new FileEntry { SourcePath = @"lib\" + target, TargetPath = @"lib\" + target, MD5 = md5 };
@@ -49,9 +53,12 @@ public class AutoUpdateTests
 			Assert.True(folder.Program.WaitForExit(60000));
 			Assert.Equal("new a", File.ReadAllText(folder.PathOf(@"AppBackUpFile\lib\a.txt")));
 			Assert.Equal("new b", File.ReadAllText(folder.PathOf(@"AppBackUpFile\lib\b.txt")));
-			IEnumerable<string> backups = Directory.GetFiles(folder.PathOf("AppRunTempFile"), "*.txt", SearchOption.AllDirectories).Select(File.ReadAllText);
-			Assert.Equal(new[] { "old a", "old b" }, backups.OrderBy(text => text));
-			Assert.Equal("1.0.0.2", new IniFile(folder.PathOf(@"AppData\Json\AppVersion.json")).ReadValue("AppUpdate", "CurVserion", ""));
+			// Today's backup is one folder, with a name that Windows takes too.
+			string backup = Directory.GetDirectories(folder.PathOf("AppRunTempFile")).Single();
+			Assert.DoesNotContain(":", Path.GetFileName(backup));
+			Assert.Equal("old a", File.ReadAllText(Path.Combine(backup, "lib", "a.txt")));
+			Assert.Equal("old b", File.ReadAllText(Path.Combine(backup, "lib", "b.txt")));
+			Assert.Equal("1.0.0.2", SavedVersion(folder));
 			Assert.NotNull(folder.WaitFor(() => File.Exists(folder.PathOf("started")) ? "started" : null));
 			string log = File.ReadAllText(folder.PathOf(Log));
 			Assert.Contains("File.Copy:a.txt", log);
@@ -69,6 +76,23 @@ public class AutoUpdateTests
 			Assert.Equal("old a", File.ReadAllText(folder.PathOf(@"AppBackUpFile\lib\a.txt")));
 			Assert.Equal("old b", File.ReadAllText(folder.PathOf(@"AppBackUpFile\lib\b.txt")));
 			Assert.Contains("md5校验失败", File.ReadAllText(folder.PathOf(Log)));
+			Assert.Equal("1.0.0.1", SavedVersion(folder));
+		}
+	}
+
+	[Fact]
+	public void OlderManifestIsNotApplied()
+	{
+		using (ProgramFolder folder = LayOut(Entry("a.txt"), Entry("b.txt")))
+		{
+			// 1.0.0.2 is newer in its last part but older in its second.
+			new IniFile(folder.PathOf(@"AppData\Json\AppVersion.json")).WriteValue("AppUpdate", "CurVserion", "1.1.0.0");
+			folder.Start(Flag);
+			// Records for the start, the dropped entries and the failed check; the window stays up.
+			Assert.NotNull(folder.WaitFor(() => File.Exists(folder.PathOf(Log)) && Regex.Matches(File.ReadAllText(folder.PathOf(Log)), "1986874848").Count >= 3 ? "logged" : null));
+			Assert.False(folder.Program.WaitForExit(3000));
+			Assert.Equal("old a", File.ReadAllText(folder.PathOf(@"AppBackUpFile\lib\a.txt")));
+			Assert.Equal("1.1.0.0", SavedVersion(folder));
 		}
 	}
 
