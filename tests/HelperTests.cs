@@ -128,6 +128,10 @@ public class HelperTests : IDisposable
 		Assert.Contains("Language=zh-CN", File.ReadAllText(Path.Combine(dir, "settings.ini")));
 		Assert.Equal("zh-CN", ini.ReadValue("Settings", "Language", "none"));
 		Assert.Equal("none", ini.ReadValue("Settings", "Missing", "none"));
+		// A null value deletes the key, and a null default reads as empty.
+		Assert.True(ini.WriteValue("Settings", "Language", null));
+		Assert.Equal("none", ini.ReadValue("Settings", "Language", "none"));
+		Assert.Equal("", ini.ReadValue("Settings", "Language", null));
 	}
 
 	[Fact]

@@ -391,10 +391,11 @@ public sealed class IniFile
 	public bool WriteValue(string section, string key, string value)
 	{ return WritePrivateProfileString(this.ToBytes(section), this.ToBytes(key), this.ToBytes(value), path) != 0; }
 	/// <summary>
-	/// The profile functions read each string up to a zero byte, so one is appended.
+	/// The profile functions read each string up to a zero byte, so one is appended. A null string
+	/// stays a null pointer: a null value deletes the key, a null default reads as empty.
 	/// </summary>
 	byte[] ToBytes(string text)
-	{ return encoding.GetBytes(text + "\0"); }
+	{ return text == null ? null : encoding.GetBytes(text + "\0"); }
 }
 /// <summary>
 /// 窗体相关扩展
