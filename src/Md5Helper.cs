@@ -29,7 +29,7 @@ public sealed class Md5Helper
         byte[] md5Code = null;
         if (!string.IsNullOrWhiteSpace(fileName) && File.Exists(fileName))
         {
-            MD5 mdake = MD5.Create();
+            using (MD5 mdake = MD5.Create())
             using (FileStream fileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
             {
                 md5Code = mdake.ComputeHash(fileStream);
@@ -56,10 +56,10 @@ public sealed class Md5Helper
     public static byte[] ComputeBytesHash(byte[] data)
     {
         byte[] md5Code = null;
-        if (data != null && data.Length > 0)
+        if (data != null)
         {
-            MD5 mdake = MD5.Create();
-            md5Code = mdake.ComputeHash(data);
+            using (MD5 mdake = MD5.Create())
+                md5Code = mdake.ComputeHash(data);
         }
         return md5Code;
     }
@@ -90,8 +90,8 @@ public sealed class Md5Helper
             {
                 encoding = Encoding.Default;
             }
-            MD5 mdake = MD5.Create();
-            md5Code = mdake.ComputeHash(encoding.GetBytes(str));
+            using (MD5 mdake = MD5.Create())
+                md5Code = mdake.ComputeHash(encoding.GetBytes(str));
         }
         return md5Code;
     }
@@ -116,8 +116,8 @@ public sealed class Md5Helper
         byte[] md5Code = null;
         if (stream != null)
         {
-            MD5 mdake = MD5.Create();
-            md5Code = mdake.ComputeHash(stream);
+            using (MD5 mdake = MD5.Create())
+                md5Code = mdake.ComputeHash(stream);
         }
         return md5Code;
     }

@@ -87,7 +87,7 @@ public class HelperTests : IDisposable
 		Assert.Equal("3CD24FB0D6963F7D", Md5Helper.GetMd5Fragment(hex));
 		Assert.Null(Md5Helper.GetMd5Fragment("abc"));
 		Assert.Equal("", Md5Helper.ComputeFileMd5(null));
-		Assert.Null(Md5Helper.ComputeBytesHash(new byte[0]));
+		Assert.Null(Md5Helper.ComputeBytesHash(null));
 		Assert.Null(Md5Helper.ComputeTextHash(null, null));
 		Assert.Null(Md5Helper.ComputeStreamHash(null));
 	}
