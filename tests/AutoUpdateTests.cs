@@ -21,7 +21,7 @@ public class AutoUpdateTests
 			folder.Write(@"AppBackUpFile\lib\" + name + ".txt", "old " + name);
 			folder.Write(@"download\lib\" + name + ".txt", "new " + name);
 		}
-		IniFile version = new IniFile(folder.PathOf(@"AppData\Json\AppVersion.json"));
+		IniFile version = VersionFile(folder);
 		Directory.CreateDirectory(folder.PathOf(@"AppData\Json"));
 		version.WriteValue("AppUpdate", "DownloadTempDir", folder.PathOf("download"));
 		version.WriteValue("AppUpdate", "CurVserion", "1.0.0.1");
@@ -34,9 +34,24 @@ public class AutoUpdateTests
 		return folder;
 	}
 
+	static IniFile VersionFile(ProgramFolder folder)
+	{
+		return new IniFile(folder.PathOf(@"AppData\Json\AppVersion.json"));
+	}
+
 	static string SavedVersion(ProgramFolder folder)
 	{
-		return new IniFile(folder.PathOf(@"AppData\Json\AppVersion.json")).ReadValue("AppUpdate", "CurVserion", "");
+		return VersionFile(folder).ReadValue("AppUpdate", "CurVserion", "");
+	}
+
+	/// <summary>
+	/// Waits for the error log's first three records, which read as the id of their format, then checks that
+	/// the window stays up for the user to read them.
+	/// </summary>
+	static void StaysUpAfterThreeRecords(ProgramFolder folder)
+	{
+		Assert.NotNull(folder.WaitFor(() => File.Exists(folder.PathOf(Log)) && Regex.Matches(File.ReadAllText(folder.PathOf(Log)), "1986874848").Count >= 3 ? "logged" : null));
+		Assert.False(folder.Program.WaitForExit(3000));
 	}
 
 	static FileEntry Entry(string target, string md5 = null)
@@ -86,11 +101,10 @@ public class AutoUpdateTests
 		using (ProgramFolder folder = LayOut(Entry("a.txt"), Entry("b.txt")))
 		{
 			// 1.0.0.2 is newer in its last part but older in its second.
-			new IniFile(folder.PathOf(@"AppData\Json\AppVersion.json")).WriteValue("AppUpdate", "CurVserion", "1.1.0.0");
+			VersionFile(folder).WriteValue("AppUpdate", "CurVserion", "1.1.0.0");
 			folder.Start(Flag);
-			// Records for the start, the dropped entries and the failed check; the window stays up.
-			Assert.NotNull(folder.WaitFor(() => File.Exists(folder.PathOf(Log)) && Regex.Matches(File.ReadAllText(folder.PathOf(Log)), "1986874848").Count >= 3 ? "logged" : null));
-			Assert.False(folder.Program.WaitForExit(3000));
+			// Records for the start, the dropped entries and the failed check.
+			StaysUpAfterThreeRecords(folder);
 			Assert.Equal("old a", File.ReadAllText(folder.PathOf(@"AppBackUpFile\lib\a.txt")));
 			Assert.Equal("1.1.0.0", SavedVersion(folder));
 		}
@@ -103,10 +117,8 @@ public class AutoUpdateTests
 		using (ProgramFolder folder = LayOut(Entry("a.txt"), outside))
 		{
 			folder.Start(Flag);
-			// The error log gets a record for the start, the refused entry and the failed check; the window
-			// then stays up for the user to read them.
-			Assert.NotNull(folder.WaitFor(() => File.Exists(folder.PathOf(Log)) && Regex.Matches(File.ReadAllText(folder.PathOf(Log)), "1986874848").Count >= 3 ? "logged" : null));
-			Assert.False(folder.Program.WaitForExit(3000));
+			// Records for the start, the refused entry and the failed check.
+			StaysUpAfterThreeRecords(folder);
 			Assert.Equal("old a", File.ReadAllText(folder.PathOf(@"AppBackUpFile\lib\a.txt")));
 			Assert.False(File.Exists(folder.PathOf("outside.txt")));
 		}
