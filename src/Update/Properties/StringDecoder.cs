@@ -45,8 +45,7 @@ static partial class StringDecoder
 		seed = value + seed;
 	}
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	internal static string GetString(int id) { string result; if (cache.TryGetValue(id, out result)) return result; return GetString(id, true); }
-	internal static string Decode(int id) { return GetString(id); }
+	internal static string Decode(int id) { string result; if (cache.TryGetValue(id, out result)) return result; return GetString(id, true); }
 	/// <summary>
 	/// Reads one entry at a position derived from stringId and hashKey. It removes the salt stream
 	/// and, in some cases, the key layer, decompresses when flagged, and builds the string. An
@@ -292,7 +291,7 @@ public static class Conversions
 	/// decoded prefix so that every char falls in a pair.
 	/// </summary>
 	public static byte[] ParseHexBytes(this string value)
-	{ value = value.Trim(); byte[] result = new byte[0]; if (string.IsNullOrEmpty(value)) return result; if (value.Contains(StringDecoder.GetString(1986875275))) { result = value.Split(new char[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries).Select(part => ParseHexByte(part)).ToArray(); } else { if (value.Length % 2 != 0) value = (StringDecoder.GetString(1986875283) + value); result = new byte[value.Length / 2]; for (int i = 0; i < result.Length; i++) result[i] = ParseHexByte(value.Substring(i * 2, 2)); } return result; }
+	{ value = value.Trim(); byte[] result = new byte[0]; if (string.IsNullOrEmpty(value)) return result; if (value.Contains(StringDecoder.Decode(1986875275))) { result = value.Split(new char[] { ' ' }, System.StringSplitOptions.RemoveEmptyEntries).Select(part => ParseHexByte(part)).ToArray(); } else { if (value.Length % 2 != 0) value = (StringDecoder.Decode(1986875283) + value); result = new byte[value.Length / 2]; for (int i = 0; i < result.Length; i++) result[i] = ParseHexByte(value.Substring(i * 2, 2)); } return result; }
 }
 public static class ErrorReporter
 {
@@ -303,13 +302,13 @@ public static class ErrorReporter
 	/// TypeInitializationException and the type stays unusable.
 	/// </summary>
 	static ErrorReporter()
-	{ syncRoot = new object(); logPath = (System.IO.Path.GetFullPath(StringDecoder.GetString(1986875330))); try { System.IO.File.WriteAllText(logPath, string.Empty); } catch (Exception) { throw; } }
+	{ syncRoot = new object(); logPath = (System.IO.Path.GetFullPath(StringDecoder.Decode(1986875330))); try { System.IO.File.WriteAllText(logPath, string.Empty); } catch (Exception) { throw; } }
 	public static void WriteLog(string message)
 	{
 		// Appends are serialized. A failed write is dropped, so WriteLog never throws.
 		lock (syncRoot)
 		{
-			try { System.IO.File.AppendAllText(logPath, string.Format(StringDecoder.GetString(1986874848), DateTime.Now, message)); } catch { }
+			try { System.IO.File.AppendAllText(logPath, string.Format(StringDecoder.Decode(1986874848), DateTime.Now, message)); } catch { }
 		}
 	}
 }
@@ -333,7 +332,7 @@ public static class FileUtil
 		// This is not the plain file MD5: the file MD5 is hashed again with two copies of itself
 		// around a separator, so md5 values must be made the same way. An empty hash is returned
 		// unchanged.
-		string hash = Md5Helper.ComputeFileMd5(path); if (!string.IsNullOrWhiteSpace(hash)) hash = Md5Helper.ComputeTextMd5(hash + StringDecoder.GetString(1986874049) + hash, (Encoding)null); return hash;
+		string hash = Md5Helper.ComputeFileMd5(path); if (!string.IsNullOrWhiteSpace(hash)) hash = Md5Helper.ComputeTextMd5(hash + StringDecoder.Decode(1986874049) + hash, (Encoding)null); return hash;
 	}
 }
 public sealed class FileEntry
@@ -438,7 +437,7 @@ static class Program
 	/// </summary>
 	[STAThread]
 	static void Main(string[] args)
-	{ System.Windows.Forms.Application.EnableVisualStyles(); System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false); if (ProcessHelper.IsAlreadyRunning()) { TimedMessageBox.ShowMessage(StringDecoder.GetString(1986874829), StringDecoder.GetString(1986874656), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk, System.Windows.Forms.MessageBoxDefaultButton.Button1, 5000); return; } AssemblyResolver.RegisterAssemblyResolver(); System.Windows.Forms.Application.Run(new LauncherForm(args)); }
+	{ System.Windows.Forms.Application.EnableVisualStyles(); System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false); if (ProcessHelper.IsAlreadyRunning()) { TimedMessageBox.ShowMessage(StringDecoder.Decode(1986874829), StringDecoder.Decode(1986874656), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk, System.Windows.Forms.MessageBoxDefaultButton.Button1, 5000); return; } AssemblyResolver.RegisterAssemblyResolver(); System.Windows.Forms.Application.Run(new LauncherForm(args)); }
 }
 internal static partial class Fingerprint
 {
