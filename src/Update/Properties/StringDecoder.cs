@@ -11,7 +11,7 @@ static partial class StringDecoder
 {
 	static byte[] key; //key
 	static short dataLength; //datalength
-	static ResourceReader reader; //Stream
+	static BinaryReader reader; //Stream
 	static int magic; //Magic
 	static byte[] data; //data
 	static int state; static ConcurrentDictionary<int, string> cache = new ConcurrentDictionary<int, string>();
@@ -60,7 +60,7 @@ static partial class StringDecoder
 		do
 		{
 			StringBuilder nameBuilder; int header; int frameIndex; int keyIndex; int byteIndex; int stateCheck; int saltIndex; StackTrace stackTrace; byte[] output; int charIndex; int position;
-			StackFrame frame; bool suspicious; byte[] salt; int mixed; byte[] buffer; byte keyByte; char[] marker; IValueSource<int> tokens; ushort keyStream; byte[] redirectBytes;
+			StackFrame frame; bool suspicious; byte[] salt; int mixed; byte[] buffer; byte keyByte; char[] marker; System.Collections.Generic.IEnumerator<int> tokens; ushort keyStream; byte[] redirectBytes;
 			int outputLength; int expectedState; short saltLength; byte[] saltBytes; byte previous; uint generator;
 			int accumulator; int callerFrame; int entryFlags; int currentState; int token; long fingerprint; int mixedSeed;
 			Type callerType; char[] asciiChars; byte[] keyBytes; byte cipherByte; short headerLength; byte saltSeed; Assembly executingAssembly; ConcurrentDictionary<int, string> lockTarget;
@@ -92,7 +92,7 @@ static partial class StringDecoder
 					// A non-zero header length reads one shared salt into data. A zero length
 					// reads dataLength instead. There, -1 makes each entry carry its own salt
 					// length, and any other value gives every entry a salt of that many bytes.
-					reader = new ResourceReader(resourceStream); headerLength = (short)(reader.ReadInt16() ^ (short)(-~~-~-~-~-~(seedA + 192030065 ^ seedB))); if (headerLength == 0) dataLength = (short)(reader.ReadInt16() ^ (short)(-~~-~-~-~((seedA ^ 193877664) + seedB))); else data = reader.ReadBytes(headerLength);
+					reader = new BinaryReader(resourceStream); headerLength = (short)(reader.ReadInt16() ^ (short)(-~~-~-~-~-~(seedA + 192030065 ^ seedB))); if (headerLength == 0) dataLength = (short)(reader.ReadInt16() ^ (short)(-~~-~-~-~((seedA ^ 193877664) + seedB))); else data = reader.ReadBytes(headerLength);
 					// seed is consumed here and set to zero, so the static constructor's value
 					// only counts on the first load.
 					assembly = executingAssembly; assemblyName = GetAssemblyName(assembly); key = GetPublicKeyToken(assemblyName); hashKey = seed; seed = 0;
@@ -101,16 +101,16 @@ static partial class StringDecoder
 					int initialKey = hashKey; mixed = initialKey; tokenTotal = mixed;
 					// Every value from the token sequence is mixed in. The enumerator is released
 					// in finally even if MoveNext throws.
-					tokens = ((ThreadStateBase<int>)new ThreadTokens.ThreadToken(seedA ^ 193887177 | seedB) { Total = tokenTotal }).GetEnumerator();
+					tokens = ((System.Collections.Generic.IEnumerable<int>)new ThreadTokens.ThreadToken(seedA ^ 193887177 | seedB) { Total = tokenTotal }).GetEnumerator();
 					try
 					{
-						while (((ICancellable)tokens).MoveNext())
+						while (tokens.MoveNext())
 						{
-							token = tokens.GetCurrent();
+							token = tokens.Current;
 							mixed ^= (accumulator - token) << 2; accumulator += (mixed >> 3);
 						}
 					}
-					finally { if (tokens != null) tokens.Release(); }
+					finally { if (tokens != null) tokens.Dispose(); }
 					mixedSeed = mixed;
 					// In C#, % keeps the sign of the left operand, so scaled can be negative.
 					scaled = (mixedSeed * (1404147926 + seedA - seedB)) % ((233383994 ^ seedA) + seedB);
@@ -130,7 +130,7 @@ static partial class StringDecoder
 				{
 					marker = new char[3] { (char)(seedA + 1404142545 ^ seedB), '0', (char)(-192006625 - seedA - seedB) }; result = new string(marker); return result;
 				}
-				position = stringId ^ seedA + 1668012830 + seedB ^ hashKey; position ^= 1069242344 - seedA - seedB; reader.GetStream().Position = position;
+				position = stringId ^ seedA + 1668012830 + seedB ^ hashKey; position ^= 1069242344 - seedA - seedB; reader.BaseStream.Position = position;
 				if (data != null) salt = data;
 				else { if (dataLength == -1) saltLength = (short)(reader.ReadInt16() ^ (seedA ^ 196187221) + seedB ^ position); else saltLength = dataLength; if (saltLength == 0) salt = null; else { salt = reader.ReadBytes(saltLength); for (saltIndex = 0; saltIndex != salt.Length; saltIndex++) salt[saltIndex] ^= (byte)(magic >> ((3 & saltIndex) << 3)); } }
 				// The low bits of the header give the payload length. Other bits flag ASCII,
@@ -228,13 +228,6 @@ static partial class StringDecoder
 	/// rest zero.
 	/// </summary>
 	static void Decompress(byte[] source, int offset, byte[] target) { int written = 0; int mask, copyFrom; int control = 0; mask = 128; int length = target.Length; while (written < length) { if ((mask <<= 1) == 256) { mask = 1; control = source[offset++]; } if ((control & mask) != 0) { int count = (source[offset] >> 2) + 3; int distance = ((source[offset] << 8) | source[offset + 1]) & 1023; offset += 2; copyFrom = written - distance; if (copyFrom < 0) return; while ((count = count - 1) >= 0 && written < length) target[written++] = target[copyFrom++]; } else target[written++] = source[offset++]; } }
-	sealed partial class ResourceReader
-	{
-		private Stream stream;
-		private byte[] buffer;
-		public ResourceReader(Stream source)
-		{ stream = source; buffer = new byte[4]; }
-	}
 }
 public static class Conversions
 {
@@ -485,6 +478,3 @@ namespace Update.Properties
 	internal sealed class Settings : global::System.Configuration.ApplicationSettingsBase
 	{ public Settings() { } static Settings defaultInstance = (global::Update.Properties.Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())); public static Settings GetInstance() { return defaultInstance; } }
 }
-interface IThreadState { ICancellable GetIterator(); }
-interface IThreadMarker { void Release(); }
-interface ICancellable { bool MoveNext(); object GetCurrent(); void Reset(); }
