@@ -209,15 +209,15 @@ static partial class StringDecoder
 	/// <summary>
 	/// An empty token is returned as null, so callers only test for null.
 	/// </summary>
-	static byte[] GetPublicKeyToken(AssemblyName name) { byte[] token = name.GetPublicKeyToken(); if (token != (byte[])null) if (token.Length == 0) token = (byte[])null; return token; }
+	static byte[] GetPublicKeyToken(AssemblyName name) { byte[] token = name.GetPublicKeyToken(); if (token != null) if (token.Length == 0) token = null; return token; }
 	[MethodImpl(MethodImplOptions.NoInlining)]
 	static bool IsTrustedCaller(StackTrace trace, int index)
 	{
 		// Trusted if the next frame's assembly has an 8-byte token with these first and last
 		// bytes, or if any higher frame belongs to this assembly.
-		StackFrame frame = trace.GetFrame(index = index + 1); Assembly assembly = frame != (StackFrame)null ? frame.GetMethod()?.DeclaringType?.Assembly : (Assembly)null;
-		if (assembly != (Assembly)null) { AssemblyName name = GetAssemblyName(assembly); byte[] token = GetPublicKeyToken(name); if (token != (byte[])null && token.Length == 8 && token[0] == 183 && token[7] == 137) return true; }
-		while ((frame = trace.GetFrame(index = index + 1)) != (StackFrame)null) { assembly = frame.GetMethod()?.DeclaringType?.Assembly; if (assembly != (Assembly)null && assembly == typeof(StringDecoder).Assembly) return true; }
+		StackFrame frame = trace.GetFrame(index = index + 1); Assembly assembly = frame != null ? frame.GetMethod()?.DeclaringType?.Assembly : null;
+		if (assembly != null) { AssemblyName name = GetAssemblyName(assembly); byte[] token = GetPublicKeyToken(name); if (token != null && token.Length == 8 && token[0] == 183 && token[7] == 137) return true; }
+		while ((frame = trace.GetFrame(index = index + 1)) != null) { assembly = frame.GetMethod()?.DeclaringType?.Assembly; if (assembly != null && assembly == typeof(StringDecoder).Assembly) return true; }
 		return false;
 	}
 	/// <summary>
@@ -260,7 +260,7 @@ public static class Conversions
 	public static string[] SplitBetween(this string value, char open, char close)
 	{ int start = -1; System.Collections.Generic.List<string> parts = new System.Collections.Generic.List<string>(); if (!string.IsNullOrEmpty(value)) { for (int i = 0; i < value.Length; i++) { if (value[i] == open) start = i; else if (value[i] == close && start > -1 && i - start - 1 > 0) { string part = value.Substring(start + 1, i - start - 1); parts.Add(part); start = -1; } } } return parts.ToArray(); }
 	public static bool IsNull(this object value)
-	{ return value == (object)null; }
+	{ return value == null; }
 	/// <summary>
 	/// Convert is tried first. If it throws, the text form is parsed, and a failed parse leaves 0.
 	/// </summary>
@@ -295,7 +295,7 @@ public static class ErrorReporter
 	/// TypeInitializationException and the type stays unusable.
 	/// </summary>
 	static ErrorReporter()
-	{ syncRoot = new object(); logPath = (System.IO.Path.GetFullPath(StringDecoder.Decode(1986875330))); try { System.IO.File.WriteAllText(logPath, string.Empty); } catch (Exception) { throw; } }
+	{ syncRoot = new object(); logPath = System.IO.Path.GetFullPath(StringDecoder.Decode(1986875330)); System.IO.File.WriteAllText(logPath, string.Empty); }
 	public static void WriteLog(string message)
 	{
 		// Appends are serialized. A failed write is dropped, so WriteLog never throws.
@@ -325,7 +325,7 @@ public static class FileUtil
 		// This is not the plain file MD5: the file MD5 is hashed again with two copies of itself
 		// around a separator, so md5 values must be made the same way. An empty hash is returned
 		// unchanged.
-		string hash = Md5Helper.ComputeFileMd5(path); if (!string.IsNullOrWhiteSpace(hash)) hash = Md5Helper.ComputeTextMd5(hash + StringDecoder.Decode(1986874049) + hash, (Encoding)null); return hash;
+		string hash = Md5Helper.ComputeFileMd5(path); if (!string.IsNullOrWhiteSpace(hash)) hash = Md5Helper.ComputeTextMd5(hash + StringDecoder.Decode(1986874049) + hash, null); return hash;
 	}
 }
 public sealed class FileEntry
@@ -451,7 +451,7 @@ internal static partial class Fingerprint
 				// The hash input is the public key token if present, the assembly name in UTF-16,
 				// then the two tokens interleaved in a fixed byte order. Each byte is zeroed once
 				// it is hashed.
-				Assembly assembly = Assembly.GetExecutingAssembly(); System.Collections.Generic.List<byte> bytes = new System.Collections.Generic.List<byte>(); AssemblyName assemblyName; try { assemblyName = assembly.GetName(); } catch { assemblyName = new AssemblyName(assembly.FullName); } byte[] token = assemblyName.GetPublicKeyToken(); if (token != (byte[])null) if (token.Length == 0) token = (byte[])null; if (token != (byte[])null) bytes.AddRange(token); bytes.AddRange(System.Text.Encoding.Unicode.GetBytes(assemblyName.Name)); int typeToken = GetMetadataToken(typeof(Fingerprint)); int markerValue = SystemMarker.Resolve(); bytes.Add((byte)(typeToken >> 16)); bytes.Add((byte)markerValue); bytes.Add((byte)typeToken); bytes.Add((byte)(markerValue >> 16)); bytes.Add((byte)(typeToken >> 24)); bytes.Add((byte)(markerValue >> 24)); bytes.Add((byte)(typeToken >> 8)); bytes.Add((byte)(markerValue >> 8)); int count = bytes.Count; ulong hash = 0UL; for (int i = 0; i != count; i++) { hash += bytes[i]; hash += hash << 20; hash ^= hash >> 12; bytes[i] = (byte)0; } hash += hash << 6; hash ^= hash >> 22; hash += hash << 30; value = unchecked((long)hash); value = value ^ 6478227710104003781L; cache.SetValue(value);
+				Assembly assembly = Assembly.GetExecutingAssembly(); System.Collections.Generic.List<byte> bytes = new System.Collections.Generic.List<byte>(); AssemblyName assemblyName; try { assemblyName = assembly.GetName(); } catch { assemblyName = new AssemblyName(assembly.FullName); } byte[] token = assemblyName.GetPublicKeyToken(); if (token != null) if (token.Length == 0) token = null; if (token != null) bytes.AddRange(token); bytes.AddRange(System.Text.Encoding.Unicode.GetBytes(assemblyName.Name)); int typeToken = GetMetadataToken(typeof(Fingerprint)); int markerValue = SystemMarker.Resolve(); bytes.Add((byte)(typeToken >> 16)); bytes.Add((byte)markerValue); bytes.Add((byte)typeToken); bytes.Add((byte)(markerValue >> 16)); bytes.Add((byte)(typeToken >> 24)); bytes.Add((byte)(markerValue >> 24)); bytes.Add((byte)(typeToken >> 8)); bytes.Add((byte)(markerValue >> 8)); int count = bytes.Count; ulong hash = 0UL; for (int i = 0; i != count; i++) { hash += bytes[i]; hash += hash << 20; hash ^= hash >> 12; bytes[i] = 0; } hash += hash << 6; hash ^= hash >> 22; hash += hash << 30; value = unchecked((long)hash); value = value ^ 6478227710104003781L; cache.SetValue(value);
 			}
 			return value;
 		}
@@ -463,7 +463,7 @@ internal static partial class Fingerprint
 	/// ComputeFingerprint. NoInlining keeps that count.
 	/// </summary>
 	[MethodImpl(MethodImplOptions.NoInlining)]
-	private static bool IsCalledFromAssembly() { StackTrace trace = new StackTrace(); StackFrame frame = trace.GetFrame(3); MethodBase method = frame == null ? null : frame.GetMethod(); Type type = method == null ? null : method.DeclaringType; if ((object)type == (object)typeof(RuntimeMethodHandle)) return false; if ((object)type == null) return false; if ((object)type.Assembly != (object)typeof(Fingerprint).Assembly) return false; return true; }
+	private static bool IsCalledFromAssembly() { StackTrace trace = new StackTrace(); StackFrame frame = trace.GetFrame(3); MethodBase method = frame == null ? null : frame.GetMethod(); Type type = method == null ? null : method.DeclaringType; if (type == typeof(RuntimeMethodHandle)) return false; if (type == null) return false; if (type.Assembly != typeof(Fingerprint).Assembly) return false; return true; }
 	private static int GetMetadataToken(System.Type type) { return type.MetadataToken; }
 	sealed class MarkerResolver { public MarkerResolver() { } [MethodImpl(MethodImplOptions.NoInlining)] internal static int ResolveMarkerValue() { return MarkerMath.Combine(GetMetadataToken(typeof(MarkerResolver)), MarkerMath.Fold(MarkerMath.Mix(GetMetadataToken(typeof(StaticMarker)), GetMetadataToken(typeof(SystemMarker))), MarkerMath.Fold(GetMetadataToken(typeof(AssemblyMarker)) ^ ~unchecked(-~-(-~~-~448121616)), StaticMarker.GetSeed()))); } }
 	sealed partial class SystemMarker { public SystemMarker() { } }
