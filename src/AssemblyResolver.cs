@@ -21,22 +21,22 @@ public sealed class AssemblyResolver
     /// <param name="sender"></param>
     /// <param name="args"></param>
     /// <returns></returns>
-    public static System.Reflection.Assembly ResolveEmbeddedAssembly(object sender, ResolveEventArgs args)
+    public static Assembly ResolveEmbeddedAssembly(object sender, ResolveEventArgs args)
     {
-        System.Reflection.Assembly ass = null;
+        Assembly assembly = null;
         if (args != null)
         {
             var dllName = args.Name.Contains(",") ? args.Name.Substring(0, args.Name.IndexOf(','))
-                      : args.Name.Replace(".dl" + "l", string.Empty);
+                      : args.Name.Replace(".dll", string.Empty);
             dllName = dllName.Replace('.', '_');
             //资源程序集直接忽略
-            if (!dllName.EndsWith("_res" + "ources"))
+            if (!dllName.EndsWith("_resources"))
             {
                 byte[] rawAssembly = (byte[])StringResources.GetResourceManager().GetObject(dllName);
                 if (rawAssembly != null)
-                    ass = Assembly.Load(rawAssembly);
+                    assembly = Assembly.Load(rawAssembly);
             }
         }
-        return ass;
+        return assembly;
     }
 }
