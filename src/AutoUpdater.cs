@@ -197,7 +197,6 @@ public sealed class AutoUpdater
 
         try
         {
-            var verify = new { FileList = new List<string>() };
             string jsonText = File.ReadAllText(AppUpdateJsonFile);
             UpdateJsonData = JsonConvert.DeserializeObject<UpdateManifest>(jsonText);
 
@@ -205,8 +204,8 @@ public sealed class AutoUpdater
             if (UpdateJsonData != null && EvaluateVersion(UpdateJsonData.Version, AppCurVserion))
                 NeedUpdate = true;
 
-            verify = new { FileList = UpdateJsonData.FileList.Select(f => getMD5(f)).ToList() };
-            int rc = UpdateJsonData.FileList.RemoveAll(p => verify.FileList.IndexOf(p.MD5) >= 0);
+            List<string> verify = UpdateJsonData.FileList.Select(f => getMD5(f)).ToList();
+            int rc = UpdateJsonData.FileList.RemoveAll(p => verify.IndexOf(p.MD5) >= 0);
             runlog?.Invoke($"移除{rc}个已更新文件");
         }
         catch (Exception ex)
@@ -241,7 +240,7 @@ public sealed class AutoUpdater
                 runlog?.Invoke($"File.Copy:{Path.GetFileName(item.SourcePath)}");
                 if (getMD5(item.TargetPath) != item.MD5)
                 {
-                    runlog?.Invoke($"md5校验失败");
+                    runlog?.Invoke("md5校验失败");
                     return false;
                 }
             }
@@ -327,7 +326,7 @@ public sealed class AutoUpdater
                     updateCopyFiles.Add(newInfo);
                     runlog?.Invoke($"主文件个体-File.Copy：{Path.GetFileName(sourceFile)}");
                 }
-                else runlog?.Invoke($"挂起卸载操作");
+                else runlog?.Invoke("挂起卸载操作");
                 copyFileList.RemoveAt(0);
                 isSuccess = true;
             }
@@ -395,8 +394,8 @@ public sealed class AutoUpdater
         bool isUp = false;
         if (string.IsNullOrWhiteSpace(ver1)) return false;
         if (string.IsNullOrWhiteSpace(beVer)) return true;
-        int[] a = mHexVer(ver1);
-        int[] b = mHexVer(beVer);
+        int[] a = SplitVersion(ver1);
+        int[] b = SplitVersion(beVer);
         if (a.Length == 4 && b.Length == 4)
         {
             for (int i = 0; i < 4; i++)
@@ -415,7 +414,7 @@ public sealed class AutoUpdater
     /// </summary>
     /// <param name="Ver"></param>
     /// <returns></returns>
-    private int[] mHexVer(string Ver)
+    private int[] SplitVersion(string Ver)
     {
         int[] res = new int[0];
 
