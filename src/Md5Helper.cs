@@ -29,10 +29,10 @@ public sealed class Md5Helper
         byte[] md5Code = null;
         if (!string.IsNullOrWhiteSpace(fileName) && File.Exists(fileName))
         {
-            using (MD5 mdake = MD5.Create())
+            using (MD5 md5 = MD5.Create())
             using (FileStream fileStream = new FileStream(fileName, FileMode.Open, FileAccess.Read))
             {
-                md5Code = mdake.ComputeHash(fileStream);
+                md5Code = md5.ComputeHash(fileStream);
             }
         }
         return md5Code;
@@ -58,8 +58,8 @@ public sealed class Md5Helper
         byte[] md5Code = null;
         if (data != null)
         {
-            using (MD5 mdake = MD5.Create())
-                md5Code = mdake.ComputeHash(data);
+            using (MD5 md5 = MD5.Create())
+                md5Code = md5.ComputeHash(data);
         }
         return md5Code;
     }
@@ -90,8 +90,8 @@ public sealed class Md5Helper
             {
                 encoding = Encoding.Default;
             }
-            using (MD5 mdake = MD5.Create())
-                md5Code = mdake.ComputeHash(encoding.GetBytes(str));
+            using (MD5 md5 = MD5.Create())
+                md5Code = md5.ComputeHash(encoding.GetBytes(str));
         }
         return md5Code;
     }
@@ -116,8 +116,8 @@ public sealed class Md5Helper
         byte[] md5Code = null;
         if (stream != null)
         {
-            using (MD5 mdake = MD5.Create())
-                md5Code = mdake.ComputeHash(stream);
+            using (MD5 md5 = MD5.Create())
+                md5Code = md5.ComputeHash(stream);
         }
         return md5Code;
     }
