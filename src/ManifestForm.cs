@@ -9,7 +9,7 @@ using Newtonsoft.Json;
 
 public sealed partial class ManifestForm : Form
 {
-	private sealed partial class ManifestState
+	private sealed class ManifestState
 	{
 		public List<string> excludedFiles;
 

@@ -3,9 +3,9 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows.Forms;
 
-public sealed partial class ProcessHelper
+public sealed class ProcessHelper
 {
-	private sealed partial class ProcessInfo
+	private sealed class ProcessInfo
 	{
 		public string ProcessName;
 
@@ -21,7 +21,7 @@ public sealed partial class ProcessHelper
 		}
 	}
 
-	private sealed partial class ProcessNameFilter
+	private sealed class ProcessNameFilter
 	{
 		public string TargetName;
 
@@ -35,7 +35,7 @@ public sealed partial class ProcessHelper
 		}
 	}
 
-	private sealed partial class ProcessIdFilter
+	private sealed class ProcessIdFilter
 	{
 		public int TargetId;
 
@@ -49,7 +49,7 @@ public sealed partial class ProcessHelper
 		}
 	}
 
-	private sealed partial class CurrentProcessFilter
+	private sealed class CurrentProcessFilter
 	{
 		public int CurrentProcessId;
 
