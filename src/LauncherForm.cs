@@ -9,7 +9,7 @@ using System.Windows.Forms;
 
 public sealed partial class LauncherForm : Form
 {
-	private sealed partial class UiMessage
+	private sealed class UiMessage
 	{
 		public LauncherForm owner;
 
@@ -89,7 +89,6 @@ public sealed partial class LauncherForm : Form
 
 	private void StatusButton_Click(object sender, EventArgs e)
 	{
-		_ = statusLabel.Text;
 	}
 
 	private void LauncherForm_FormClosing(object sender, FormClosingEventArgs e)

@@ -63,12 +63,11 @@ public sealed class TimedMessageBox
 
 	private static IntPtr GetHandle(IWin32Window owner)
 	{
-		IntPtr handle = IntPtr.Zero;
 		if (owner is Control control)
 		{
 			return control.Handle;
 		}
-		handle = owner.Handle;
+		IntPtr handle = owner.Handle;
 		// A non-zero handle that is not a live window raises Win32Exception 6 (invalid handle); a
 		// zero handle passes through as "no owner".
 		if (handle != IntPtr.Zero && !IsWindow(new HandleRef(null, handle)))
